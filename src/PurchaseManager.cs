@@ -72,7 +72,7 @@ public class PurchaseManager : MonoBehaviour
 		if( null == purchaseHandler )
 		{
 			Debug.Log("Warning: GetPurchasingSupported() called on a null PurchaseHandler!");
-			return PurchasingSupported.NOT_SUPPORTED;
+			return PurchasingSupported.False;
 		}
 		
 		return purchaseHandler.m_purchasingSupported; 

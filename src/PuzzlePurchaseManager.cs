@@ -51,7 +51,7 @@ public class PuzzlePurchaseManager : PurchaseManager
 		InitializeEtcManager();
 	}
 	
-	public override IEnumerator Start()
+	public virtual IEnumerator Start()
 	{
 		// On Amazon the product list is fetched at launch, and purchasing is blocked until it
 		// returns or the timeout passes.
@@ -65,23 +65,23 @@ public class PuzzlePurchaseManager : PurchaseManager
 		AskForReview();
 	}
 	
-	public override void InitializeEtcManager()
+	public virtual void InitializeEtcManager()
 	{
 		Transform newManager = (Transform)Instantiate( m_androidEtcManager, Vector3.zero, Quaternion.identity );
 		newManager.parent = base.transform;
 	}
 	
-	public override void AskForReview()
+	public virtual void AskForReview()
 	{
 		EtceteraAndroid.askForReview( NUM_LAUNCHES_BEFORE_REVIEW_REQUEST, HOURS_UNTIL_FIRST_REVIEW_PROMPT, HOURS_BETWEEN_REVIEW_PROMPTS, REVIEW_REQUEST_TITLE, REVIEW_REQUEST_MESSAGE, REVIEW_REQUEST_ANDROID_PACKAGE_STR );
 	}
 	
-	public override void RateAppNow()
+	public virtual void RateAppNow()
 	{
 		EtceteraAndroid.askForReviewNow( REVIEW_REQUEST_TITLE, REVIEW_REQUEST_MESSAGE, REVIEW_REQUEST_ANDROID_PACKAGE_STR );
 	}
 	
-	public override void SetPurchaseDialogAllowed( bool allowed, float timeout )
+	public virtual void SetPurchaseDialogAllowed( bool allowed, float timeout )
 	{
 		if (!allowed) {
 			// Max keeps a longer block that is already running from being cut short by a shorter
@@ -91,7 +91,7 @@ public class PuzzlePurchaseManager : PurchaseManager
 		m_purchaseDialogAllowed = allowed;
 	}
 	
-	public override bool GetPurchaseDialogAllowed()
+	public virtual bool GetPurchaseDialogAllowed()
 	{
 		bool allowed = m_purchaseDialogAllowed;
 		if (!allowed) {
@@ -102,12 +102,12 @@ public class PuzzlePurchaseManager : PurchaseManager
 		return allowed;
 	}
 	
-	public override void ShowNativeAlert( string title, string message, string buttonText )
+	public virtual void ShowNativeAlert( string title, string message, string buttonText )
 	{
 		EtceteraAndroid.showAlert( title, message, buttonText );
 	}
 	
-	public override IEnumerator WaitForPurchasingSupported( PurchasingSupported purchasingSupported )
+	public virtual IEnumerator WaitForPurchasingSupported( PurchasingSupported purchasingSupported )
 	{
 		if (PurchasingSupported.Pending == purchasingSupported) {
 			float endTime = (Time.time + PURCHASING_SUPPORTED_TIMEOUT);
@@ -129,7 +129,7 @@ public class PuzzlePurchaseManager : PurchaseManager
 		}
 	}
 	
-	public override IEnumerator StartPurchasing()
+	public virtual IEnumerator StartPurchasing()
 	{
 		if (!GetPurchaseDialogAllowed()) {
 			yield break;
@@ -151,7 +151,7 @@ public class PuzzlePurchaseManager : PurchaseManager
 		StartCoroutine(PurchaseUnlockAllPuzzles());
 	}
 	
-	public override IEnumerator PurchaseUnlockAllPuzzles()
+	public virtual IEnumerator PurchaseUnlockAllPuzzles()
 	{
 		bool productListReturned = GetProductListReturned();
 		if (!productListReturned) {
@@ -174,7 +174,7 @@ public class PuzzlePurchaseManager : PurchaseManager
 		PurchaseProduct( PRODUCT_ID_UNLOCK_ALL_PUZZLES );
 	}
 	
-	public override void UnlockPuzzles()
+	public virtual void UnlockPuzzles()
 	{
 		DataStorage.SetAllPuzzlesUnlocked( true );
 		// The list updater is only in some scenes; when absent, the stored flag alone unlocks the

@@ -14,6 +14,9 @@ namespace Example
             switch (level)
             {
                 case 0: Menu(); break;
+                case 1: case 2: case 3: PuzzleLevel(level); break;
+                case 4: PurchaseTestScreen(); break;
+                case 5: ModelViewer(); break;
                 default: Engine.Print("Error: no scene " + level); break;
             }
         }
@@ -21,7 +24,15 @@ namespace Example
         /// <summary>The app's asset files on the device, with their play lengths.</summary>
         public static Dictionary<string, float> DeviceAssets()
         {
-            return new Dictionary<string, float>();
+            Dictionary<string, float> assets = new Dictionary<string, float>();
+            foreach (AudioClip clip in PuzzleClips())
+                assets[clip.name + ".ogg"] = clip.length;
+            foreach (string animal in Animals)
+            {
+                assets[animal + "Call.ogg"] = 1.2f;
+                assets[animal + "Music.ogg"] = 4f;
+            }
+            return assets;
         }
 
         //---------------- helpers ----------------

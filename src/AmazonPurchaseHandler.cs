@@ -85,6 +85,11 @@ public class AmazonPurchaseHandler : PurchaseHandler
 		AmazonIAP.initiateItemDataRequest(productIds);
 	}
 	
+	public override void RestoreCompletedTransactions()
+	{
+		AmazonIAP.initiatePurchaseUpdatesRequest();
+	}
+	
 	#endregion
 	
 	#region delegate event implementation functions
@@ -114,6 +119,7 @@ public class AmazonPurchaseHandler : PurchaseHandler
 
 	public virtual void PurchaseUpdatesRequestFailedHandler()
 	{
+		m_purchaseManager.OnRestoreTransactionsFailed("Unable to restore previous purchases. Please try again later!");
 	}
 
 	public virtual void PurchaseUpdatesRequestSuccessfulHandler(List<string> revokedSKUs, List<AmazonReceipt> validReceipts)
@@ -124,6 +130,7 @@ public class AmazonPurchaseHandler : PurchaseHandler
 			if( validReceipts[i].type.Equals("ENTITLED") )
 				m_purchaseManager.OnPurchaseSucceeded(validReceipts[i].sku);
 		}
+		m_purchaseManager.OnRestoreTransactionsComplete();
 	}
 
 	public virtual void SdkAvailableHandler(bool available)

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 public class GooglePlayPurchaseHandler : PurchaseHandler
 {
 	public List<GoogleSkuInfo> m_productList;
+	bool m_restoringTransactions;
 	
 	#region overridden functions
 	
@@ -112,6 +113,13 @@ public class GooglePlayPurchaseHandler : PurchaseHandler
 		GoogleIAB.queryInventory(productIds);
 	}
 	
+	// The inventory query answers with every purchase the user owns, whatever products it names
+	public override void RestoreCompletedTransactions()
+	{
+		m_restoringTransactions = true;
+		GoogleIAB.queryInventory(new string[0]);
+	}
+	
 	#endregion
 
 	#region delegate event implementation functions
@@ -131,6 +139,13 @@ public class GooglePlayPurchaseHandler : PurchaseHandler
 	
 	public virtual void QueryInventorySucceededHandler(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus)
 	{
+		if( m_restoringTransactions )
+		{
+			m_restoringTransactions = false;
+			RestorePreviousPurchases(purchases);
+			m_purchaseManager.OnRestoreTransactionsComplete();
+			return;
+		}
 		m_productListReturned = true;
 		m_productList = skus;
 		RestorePreviousPurchases(purchases);
@@ -150,6 +165,12 @@ public class GooglePlayPurchaseHandler : PurchaseHandler
 	
 	public virtual void QueryInventoryFailedHandler(string error)
 	{
+		if( m_restoringTransactions )
+		{
+			m_restoringTransactions = false;
+			m_purchaseManager.OnRestoreTransactionsFailed("Unable to restore previous purchases. Please try again later!");
+			return;
+		}
 		m_purchaseManager.OnProductListRequestFailed("Unable to retrieve product listings. Please try again later!");
 	}
 

@@ -34,7 +34,7 @@ public class PurchaseTestGUI : MonoBehaviour
 		buttonYPos += BUTTON_YPOS_ADD;
 		if( GUI.Button(new Rect(buttonXPos, buttonYPos, BUTTON_WIDTH, BUTTON_HEIGHT ), "Request Product List") ) 
 		{
-			m_purchaseManager.RequestProductList(PRODUCT_ID_UNLOCK_ALL_PUZZLES);
+			m_purchaseManager.RequestProductList(PuzzlePurchaseManager.PRODUCT_ID_UNLOCK_ALL_PUZZLES);
 		}
 		
 		buttonYPos += BUTTON_YPOS_ADD;
@@ -58,7 +58,7 @@ public class PurchaseTestGUI : MonoBehaviour
 		buttonYPos = buttonYPosStart;
 		if( GUI.Button(new Rect(buttonXPos, buttonYPos, BUTTON_WIDTH, BUTTON_HEIGHT ), "Purchase UnlockAllPuzzles") ) 
 		{
-			m_purchaseManager.PurchaseProduct(PRODUCT_ID_UNLOCK_ALL_PUZZLES);
+			m_purchaseManager.PurchaseProduct(PuzzlePurchaseManager.PRODUCT_ID_UNLOCK_ALL_PUZZLES);
 		}
 		
 		buttonYPos += BUTTON_YPOS_ADD;

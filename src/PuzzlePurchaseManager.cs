@@ -58,11 +58,24 @@ public class PuzzlePurchaseManager : PurchaseManager
 		if (BuildSettings.ANDROID_DISTRIBUTION_CHANNEL == AndroidDistributionChannel.AmazonAppStore && !DataStorage.AreAllPuzzlesUnlocked()) {
 			RequestProductList( PRODUCT_ID_UNLOCK_ALL_PUZZLES );
 			SetPurchaseDialogAllowed( false, REQUEST_PRODUCT_LIST_TIMEOUT );
+			StartCoroutine( AllowPurchaseDialogOnProductList() );
 		}
 		// Half a second after launch the review prompt is scheduled; the plugin applies the launch
 		// count and hour limits.
 		yield return new WaitForSeconds( 0.5f );
 		AskForReview();
+	}
+	
+	// Lifts the launch block as soon as the product list returns.
+	public virtual IEnumerator AllowPurchaseDialogOnProductList()
+	{
+		while (!GetProductListReturned()) {
+			if (GetPurchaseDialogAllowed()) {
+				yield break;
+			}
+			yield return null;
+		}
+		SetPurchaseDialogAllowed( true, 0 );
 	}
 	
 	public virtual void InitializeEtcManager()

@@ -20,7 +20,8 @@ namespace Example
     /// <summary>Unity's part: starts the game on a device, then hands on the player's commands.</summary>
     public static class Player
     {
-        public static void Start(Options options, TextWriter output)
+        /// <summary>Starts the game; a test may change what the device's services answer before the first scene.</summary>
+        public static void Start(Options options, TextWriter output, Action beforeFirstScene = null)
         {
             Engine.Out = output;
             Engine.Restart(typeof(GameControl).Assembly);
@@ -30,6 +31,8 @@ namespace Example
             EasySave.folder = options.SaveFolder;
             AndroidDevice.Device.assets = Scenes.DeviceAssets();
             Engine.SceneBuilder = Scenes.Build;
+            if (beforeFirstScene != null)
+                beforeFirstScene();
             Engine.LoadLevel(0);
         }
 

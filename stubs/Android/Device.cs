@@ -85,11 +85,16 @@ namespace AndroidDevice
                 Engine.Print("SoundPool stops stream " + streamID);
         }
 
-        public bool unload(int soundID) { return m_sounds.Remove(soundID); }
+        public bool unload(int soundID)
+        {
+            if (m_sounds.ContainsKey(soundID))
+                Engine.Print("SoundPool unloads " + m_sounds[soundID]);
+            return m_sounds.Remove(soundID);
+        }
 
         public void release()
         {
-            Engine.Print("SoundPool released with " + m_sounds.Count + " sounds loaded");
+            Engine.Print("SoundPool released");
             m_sounds.Clear();
             m_streams.Clear();
         }

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Example;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -19,9 +22,9 @@ namespace Game.Tests
             Options.SaveFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         }
 
-        public Session Start()
+        public Session Start(Action beforeFirstScene = null)
         {
-            Player.Start(Options, m_output);
+            Player.Start(Options, m_output, beforeFirstScene);
             return this;
         }
 
@@ -37,6 +40,38 @@ namespace Game.Tests
         }
 
         public string Look() { return Do("look"); }
+
+        /// <summary>The screen position that `look` shows for the object.</summary>
+        public static Vector2 Pos(string look, string name)
+        {
+            Match m = Regex.Match(look, "^" + name + @" at \((-?\d+), (-?\d+)\)", RegexOptions.Multiline);
+            Assert.True(m.Success, name + " not shown in:\n" + look);
+            return new Vector2(float.Parse(m.Groups[1].Value), float.Parse(m.Groups[2].Value));
+        }
+
+        public static string Line(string look, string name)
+        {
+            return look.Split('\n').First(l => l.StartsWith(name + " "));
+        }
+
+        public static T Find<T>(string name) where T : Component
+        {
+            return Engine.LiveObjects().First(o => o.name == name).GetComponent<T>();
+        }
+
+        /// <summary>Drags the piece from where it is shown to the screen point and lets go.</summary>
+        public string Drag(string piece, float x, float y)
+        {
+            Vector2 from = Pos(Look(), piece);
+            return Do(string.Format("down {0} {1}", from.x, from.y), string.Format("move {0} {1}", x, y), "up");
+        }
+
+        /// <summary>Drops a piece of the level onto its slot, offset by the given pixels, and waits for its glide.</summary>
+        public string Place(string animal, int piece, float offset = 10)
+        {
+            Vector2 slot = Pos(Look(), animal + "Slot" + piece);
+            return Drag(animal + "Piece" + piece, slot.x + offset, slot.y) + Do("wait 1");
+        }
 
         public void Dispose()
         {

@@ -73,6 +73,25 @@ namespace Game.Tests
             return Drag(animal + "Piece" + piece, slot.x + offset, slot.y) + Do("wait 1");
         }
 
+        /// <summary>Runs frames until the text is printed, and returns the game time that took.</summary>
+        public float WaitFor(string text, float atMost = 30f)
+        {
+            float start = Time.time;
+            while (!Do("wait 0.01").Contains(text))
+                Assert.True(Time.time - start < atMost, "not printed in time: " + text);
+            return Time.time - start;
+        }
+
+        /// <summary>Completes the level's puzzle; returns when the animal's sequence has started.</summary>
+        public void FinishPuzzle(string animal)
+        {
+            Place(animal, 1);
+            Place(animal, 2);
+            Vector2 slot = Pos(Look(), animal + "Slot3");
+            Drag(animal + "Piece3", slot.x, slot.y);
+            WaitFor("Sound: " + animal + "Music");
+        }
+
         public void Dispose()
         {
             if (Directory.Exists(Options.SaveFolder))

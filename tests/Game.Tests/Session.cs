@@ -77,10 +77,13 @@ namespace Game.Tests
         public float WaitFor(string text, float atMost = 30f)
         {
             float start = Time.time;
-            while (!Do("wait 0.01").Contains(text))
+            while (!(Waited = Do("wait 0.01")).Contains(text))
                 Assert.True(Time.time - start < atMost, "not printed in time: " + text);
             return Time.time - start;
         }
+
+        /// <summary>What the frame that WaitFor stopped at printed.</summary>
+        public string Waited;
 
         /// <summary>Completes the level's puzzle; returns when the animal's sequence has started.</summary>
         public void FinishPuzzle(string animal)
@@ -89,7 +92,7 @@ namespace Game.Tests
             Place(animal, 2);
             Vector2 slot = Pos(Look(), animal + "Slot3");
             Drag(animal + "Piece3", slot.x, slot.y);
-            WaitFor("Sound: " + animal + "Music");
+            WaitFor(animal + "Music");
         }
 
         public void Dispose()

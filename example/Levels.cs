@@ -172,18 +172,7 @@ namespace Example
             GameObject kept = GameObject.FindWithTag("PuzzlePurchaseManager");
             PuzzlePurchaseManager manager = kept != null ? kept.GetComponent<PuzzlePurchaseManager>() : null;
             if (manager == null)
-            {
-                GameObject managerObject = Make("PuzzlePurchaseManager", 0, 0, 0);
-                managerObject.tag = "PuzzlePurchaseManager";
-                manager = managerObject.AddComponent<PuzzlePurchaseManager>();
-                manager.m_adManager = managerObject.AddComponent<AdManager>();
-                manager.m_adManager.m_androidAdManagerPrefab = Prefab("AdMobAndroidManager").transform;
-                managerObject.AddComponent<DisplayMetrics>();
-                manager.m_androidEtcManager = Prefab("EtceteraAndroidManager").transform;
-                GameObject amazonManager = Prefab("AmazonIAPManager");
-                amazonManager.AddComponent<AmazonIAPManager>();
-                manager.m_amazonManagerPrefab = amazonManager.transform;
-            }
+                manager = Managers();
             Make("PurchaseTestGUI", 0, 0, 0).AddComponent<PurchaseTestGUI>().m_purchaseManager = manager;
         }
 

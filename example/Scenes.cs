@@ -76,6 +76,35 @@ namespace Example
             return camera;
         }
 
+        /// <summary>A dialog placed at the centre of the camera's view.</summary>
+        static GameObject Dialog(string name, Camera camera)
+        {
+            GameObject dialog = Drawn(name, 0, 0, -1);
+            PositionGUIByWorldPoint placement = dialog.AddComponent<PositionGUIByWorldPoint>();
+            placement.m_offsetAnchor = OffsetAnchor.Center;
+            placement.m_camera = camera;
+            return dialog;
+        }
+
+        /// <summary>The ad and purchase managers with the plugins' manager prefabs.</summary>
+        static PuzzlePurchaseManager Managers()
+        {
+            GameObject adManagerObject = Make("AdManager", 0, 0, 0);
+            AdManager adManager = adManagerObject.AddComponent<AdManager>();
+            adManagerObject.AddComponent<DisplayMetrics>();
+            adManager.m_androidAdManagerPrefab = Prefab("AdMobAndroidManager").transform;
+
+            GameObject purchaseManagerObject = Make("PuzzlePurchaseManager", 0, 0, 0);
+            purchaseManagerObject.tag = "PuzzlePurchaseManager";
+            PuzzlePurchaseManager purchaseManager = purchaseManagerObject.AddComponent<PuzzlePurchaseManager>();
+            purchaseManager.m_adManager = adManager;
+            purchaseManager.m_androidEtcManager = Prefab("EtceteraAndroidManager").transform;
+            GameObject amazonManager = Prefab("AmazonIAPManager");
+            amazonManager.AddComponent<AmazonIAPManager>();
+            purchaseManager.m_amazonManagerPrefab = amazonManager.transform;
+            return purchaseManager;
+        }
+
         //---------------- scene 0: the menu ----------------
 
         static void Menu()
@@ -87,11 +116,8 @@ namespace Example
             UIScrollList scrollList = puzzleList.AddComponent<UIScrollList>();
             GameObject infoButton = Drawn("InfoButton", Screen.width / 2f - 60, Screen.height / 2f - 50, 0);
 
-            GameObject purchaseDialogObject = Drawn("PurchaseDialog", 0, 0, -1);
+            GameObject purchaseDialogObject = Dialog("PurchaseDialog", camera);
             PurchaseDialog purchaseDialog = purchaseDialogObject.AddComponent<PurchaseDialog>();
-            PositionGUIByWorldPoint purchasePlacement = purchaseDialogObject.AddComponent<PositionGUIByWorldPoint>();
-            purchasePlacement.m_offsetAnchor = OffsetAnchor.Center;
-            purchasePlacement.m_camera = camera;
             purchaseDialog.m_puzzleList = puzzleList;
             purchaseDialog.m_infoButton = infoButton;
             purchaseDialog.m_descriptionText = Make("DescriptionText", 0, 60, -2, purchaseDialogObject.transform).AddComponent<SpriteText>();
@@ -122,11 +148,8 @@ namespace Example
             updater.tag = "PuzzleListUpdater";
             updater.AddComponent<PuzzleListUpdater>().m_puzzleList = scrollList;
 
-            GameObject infoDialogObject = Drawn("InfoDialog", 0, 0, -1);
+            GameObject infoDialogObject = Dialog("InfoDialog", camera);
             InfoDialog infoDialog = infoDialogObject.AddComponent<InfoDialog>();
-            PositionGUIByWorldPoint infoPlacement = infoDialogObject.AddComponent<PositionGUIByWorldPoint>();
-            infoPlacement.m_offsetAnchor = OffsetAnchor.Center;
-            infoPlacement.m_camera = camera;
             infoDialog.m_puzzleList = puzzleList;
             infoDialog.m_infoButton = infoButton;
             Button<UIButton>("Cars", -200, 0, infoDialogObject.transform, infoDialog, "CarsButtonClicked");
@@ -138,19 +161,7 @@ namespace Example
             info.scriptWithMethodToInvoke = infoDialog;
             info.methodToInvoke = "InfoButtonClicked";
 
-            GameObject adManagerObject = Make("AdManager", 0, 0, 0);
-            AdManager adManager = adManagerObject.AddComponent<AdManager>();
-            adManagerObject.AddComponent<DisplayMetrics>();
-            adManager.m_androidAdManagerPrefab = Prefab("AdMobAndroidManager").transform;
-
-            GameObject purchaseManagerObject = Make("PuzzlePurchaseManager", 0, 0, 0);
-            purchaseManagerObject.tag = "PuzzlePurchaseManager";
-            PuzzlePurchaseManager purchaseManager = purchaseManagerObject.AddComponent<PuzzlePurchaseManager>();
-            purchaseManager.m_adManager = adManager;
-            purchaseManager.m_androidEtcManager = Prefab("EtceteraAndroidManager").transform;
-            GameObject amazonManager = Prefab("AmazonIAPManager");
-            amazonManager.AddComponent<AmazonIAPManager>();
-            purchaseManager.m_amazonManagerPrefab = amazonManager.transform;
+            Managers();
 
             GameObject uiManager = Make("UIManager", 0, 0, 0);
             uiManager.AddComponent<UIManager>();

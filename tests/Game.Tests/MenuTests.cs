@@ -6,17 +6,10 @@ namespace Game.Tests
 {
     public class MenuTests
     {
-        static Session Menu(AndroidDistributionChannel store = AndroidDistributionChannel.GooglePlay)
-        {
-            Session game = new Session();
-            game.Options.Store = store;
-            return game.Start();
-        }
-
         [Fact]
         public void ListDimsLockedPuzzlesAndOpensTheLevelOrThePurchaseDialog()
         {
-            using (Session game = Menu())
+            using (Session game = Session.Menu())
             {
                 string look = game.Look();
                 Assert.Contains("Puzzle1 at (150, 220) drawn, size 200x150", look);
@@ -41,7 +34,7 @@ namespace Game.Tests
         [Fact]
         public void ListIsSetAgainFromTheSavedUnlockWhenTheAppRegainsFocus()
         {
-            using (Session game = Menu())
+            using (Session game = Session.Menu())
             {
                 game.Look();
                 DataStorage.SetAllPuzzlesUnlocked(true);
@@ -53,7 +46,7 @@ namespace Game.Tests
         [Fact]
         public void InfoDialogOpensTheStorePagesOfTheBuild()
         {
-            using (Session game = Menu())
+            using (Session game = Session.Menu())
             {
                 string open = game.Do("tap InfoButton", "look");
                 Assert.Contains("InfoDialog at (400, 240) drawn", open);
@@ -65,26 +58,26 @@ namespace Game.Tests
                 Assert.Contains("Open URL: market://details?id=com.example.atp.people", links);
                 Assert.Contains("Tappable: InfoButton, Puzzle1, Puzzle2, Puzzle3", game.Do("tap Close", "look"));
             }
-            using (Session game = Menu(AndroidDistributionChannel.AmazonAppStore))
+            using (Session game = Session.Menu(AndroidDistributionChannel.AmazonAppStore))
                 Assert.Contains("Open URL: amzn://apps/android?p=com.example.atp.fish", game.Do("tap InfoButton", "tap Fish"));
         }
 
         [Fact]
         public void RestoreButtonIsHiddenOnGooglePlayEveryTimeTheDialogOpens()
         {
-            using (Session game = Menu())
+            using (Session game = Session.Menu())
             {
                 Assert.DoesNotContain("Restore at", game.Do("tap Puzzle2", "wait 0.3", "look"));
                 Assert.DoesNotContain("Restore at", game.Do("tap Cancel", "tap Puzzle3", "wait 0.3", "look"));
             }
-            using (Session game = Menu(AndroidDistributionChannel.AmazonAppStore))
+            using (Session game = Session.Menu(AndroidDistributionChannel.AmazonAppStore))
                 Assert.Contains("Tappable: Purchase, Cancel, Restore", game.Do("tap Puzzle2", "wait 0.3", "look"));
         }
 
         [Fact]
         public void DragThresholdIsScaledByScreenDensity()
         {
-            using (Session game = Menu())
+            using (Session game = Session.Menu())
             {
                 game.Do("look");
                 Assert.Equal(12f, Session.Find<UIManager>("UIManager").dragThreshold, 3);
@@ -123,7 +116,7 @@ namespace Game.Tests
         [Fact]
         public void BannerShowsOnlyInTheMenuAndManagersStayOne()
         {
-            using (Session game = Menu())
+            using (Session game = Session.Menu())
             {
                 Assert.Contains("Banner removed", game.Do("look", "load 1"));
                 Assert.DoesNotContain("Banner", game.Look());
@@ -143,7 +136,7 @@ namespace Game.Tests
         [Fact]
         public void ReviewIsAskedHalfASecondAfterLaunch()
         {
-            using (Session game = Menu())
+            using (Session game = Session.Menu())
             {
                 Assert.DoesNotContain("Review prompt", game.Do("wait 0.4"));
                 Assert.Contains("Review prompt: Please rate us! | Thanks for using Animated Toddler Puzzles!", game.Do("wait 0.2"));

@@ -12,13 +12,6 @@ namespace Game.Tests
         const string Unlock = "com.sampleco.atp.animals.products.unlockallpuzzles";
         static readonly string[] BuyFromTheDialog = { "tap Puzzle2", "wait 0.3", "tap Purchase", "wait 1" };
 
-        static Session Menu(AndroidDistributionChannel store = AndroidDistributionChannel.GooglePlay, Action setUp = null)
-        {
-            Session game = new Session();
-            game.Options.Store = store;
-            return game.Start(setUp);
-        }
-
         static PuzzlePurchaseManager Manager
         {
             get { return GameObject.FindWithTag("PuzzlePurchaseManager").GetComponent<PuzzlePurchaseManager>(); }
@@ -36,7 +29,7 @@ namespace Game.Tests
         [Fact]
         public void UnpaidPurchaseUnlocksNothingAndFreesTheDialog()
         {
-            using (Session game = Menu())
+            using (Session game = Session.Menu())
             {
                 Assert.Contains("Google Play purchase dialog: " + Unlock + " (not paid)", game.Do(BuyFromTheDialog));
                 Assert.Contains("Puzzle2 at (400, 220) drawn, alpha 0.5", game.Look());
@@ -48,7 +41,7 @@ namespace Game.Tests
         [Fact]
         public void PaidPurchaseUnlocksEveryPuzzleForGood()
         {
-            using (Session game = Menu())
+            using (Session game = Session.Menu())
             {
                 GoogleIAB.testPurchasesSucceed = true;
                 string bought = game.Do("tap Puzzle2", "wait 0.3", "tap Purchase", "tap Puzzle3", "wait 0.3", "tap Purchase", "wait 1");
@@ -75,15 +68,15 @@ namespace Game.Tests
                 Assert.Contains("Alert: Store unavailable", unwritable.Do(BuyFromTheDialog));
             }
             File.Delete(file);
-            using (Session game = Menu(setUp: () => GoogleIAB.testBillingSupported = false))
+            using (Session game = Session.Menu(setUp: () => GoogleIAB.testBillingSupported = false))
                 Assert.Contains("Alert: Store unavailable | In-app purchases are not currently enabled on your device.", game.Do(BuyFromTheDialog));
-            using (Session game = Menu(setUp: () => GoogleIAB.testStoreAnswers = false))
+            using (Session game = Session.Menu(setUp: () => GoogleIAB.testStoreAnswers = false))
             {
                 Assert.DoesNotContain("Alert", game.Do(BuyFromTheDialog.Concat(new[] { "wait 8.5" }).ToArray()));
                 Assert.Contains("Alert: Store unavailable | Unable to determine whether in-app purchases are supported", game.Do("wait 1"));
                 Assert.True(Manager.GetPurchaseDialogAllowed());
             }
-            using (Session game = Menu())
+            using (Session game = Session.Menu())
             {
                 game.Look();
                 GoogleIAB.testStoreAnswers = false;
@@ -95,13 +88,13 @@ namespace Game.Tests
         [Fact]
         public void AmazonAsksForTheProductListAtLaunchAndPurchasesWaitForIt()
         {
-            using (Session game = Menu(AndroidDistributionChannel.AmazonAppStore))
+            using (Session game = Session.Menu(AndroidDistributionChannel.AmazonAppStore))
             {
                 game.Do("wait 0.1");
                 Assert.True(Manager.GetProductListReturned());
                 Assert.Contains("Amazon purchase dialog: " + Unlock + " (not paid)", game.Do(BuyFromTheDialog));
             }
-            using (Session game = Menu(AndroidDistributionChannel.AmazonAppStore, () => AmazonIAP.testStoreAnswers = false))
+            using (Session game = Session.Menu(AndroidDistributionChannel.AmazonAppStore, () => AmazonIAP.testStoreAnswers = false))
             {
                 Assert.DoesNotContain("Alert", game.Do(BuyFromTheDialog));
                 Assert.False(Manager.GetPurchaseDialogAllowed());
@@ -112,7 +105,7 @@ namespace Game.Tests
         [Fact]
         public void RestoreGrantsOnlyWhatIsOwned()
         {
-            using (Session game = Menu(AndroidDistributionChannel.AmazonAppStore))
+            using (Session game = Session.Menu(AndroidDistributionChannel.AmazonAppStore))
             {
                 Assert.Contains("Alert: Success | Previous purchases have been unlocked!", game.Do("tap Puzzle2", "wait 0.3", "tap Restore", "wait 0.1"));
                 Assert.False(DataStorage.AreAllPuzzlesUnlocked());
@@ -121,14 +114,14 @@ namespace Game.Tests
                 Assert.True(DataStorage.AreAllPuzzlesUnlocked());
                 Assert.DoesNotContain("alpha", game.Look());
             }
-            using (Session game = Menu(AndroidDistributionChannel.AmazonAppStore, () => AmazonIAP.testRequestsFail = true))
+            using (Session game = Session.Menu(AndroidDistributionChannel.AmazonAppStore, () => AmazonIAP.testRequestsFail = true))
                 Assert.Contains("Alert: Error | Unable to restore previous purchases.", game.Do("tap Puzzle2", "wait 0.3", "tap Restore", "wait 0.1"));
         }
 
         [Fact]
         public void TestScreenButtonsDoWhatTheirLabelsSay()
         {
-            using (Session game = Menu())
+            using (Session game = Session.Menu())
             {
                 game.Do("load 4");
                 Assert.Contains("Log: PurchasingSupported = True", Press(game, "Get Can Make Payments"));
@@ -146,14 +139,14 @@ namespace Game.Tests
         {
             foreach (AndroidDistributionChannel store in new[] { AndroidDistributionChannel.GooglePlay, AndroidDistributionChannel.AmazonAppStore })
             {
-                using (Session game = Menu(store))
+                using (Session game = Session.Menu(store))
                 {
                     game.Do("load 4");
                     GoogleIAB.testOwnedProducts = AmazonIAP.testOwnedProducts = new[] { Unlock };
                     Press(game, "Restore Completed Transactions");
                     Assert.Contains("AreAllPuzzlesUnlocked: True", Press(game, "AreAllPuzzlesUnlocked"));
                 }
-                using (Session game = Menu(store))
+                using (Session game = Session.Menu(store))
                 {
                     game.Do("load 4");
                     GoogleIAB.testPurchasesSucceed = AmazonIAP.testPurchasesSucceed = true;
@@ -167,7 +160,7 @@ namespace Game.Tests
         [Fact]
         public void OwnedUnlockFoundByAProductQueryIsGranted()
         {
-            using (Session game = Menu())
+            using (Session game = Session.Menu())
             {
                 GoogleIAB.testOwnedProducts = new[] { Unlock };
                 game.Do(BuyFromTheDialog);
@@ -178,7 +171,7 @@ namespace Game.Tests
         [Fact]
         public void PurchaseDialogBlockWearsOffAndKeepsTheLongerOne()
         {
-            using (Session game = Menu())
+            using (Session game = Session.Menu())
             {
                 Manager.SetPurchaseDialogAllowed(false, 10);
                 Manager.SetPurchaseDialogAllowed(false, 2);
@@ -192,7 +185,7 @@ namespace Game.Tests
         [Fact]
         public void SavedUnlockIsReadOnlyFromTheFirstEntry()
         {
-            using (Session game = Menu())
+            using (Session game = Session.Menu())
             {
                 Assert.False(DataStorage.AreAllPuzzlesUnlocked());
                 DataStorage.WriteStringArrayFile("animatedToddlerPuzzles.fcx", new[] { "abc", "jFy681" });

@@ -22,6 +22,14 @@ namespace Game.Tests
             Options.SaveFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         }
 
+        /// <summary>A game started on the store's build; the set-up may change what the store answers.</summary>
+        public static Session Menu(AndroidDistributionChannel store = AndroidDistributionChannel.GooglePlay, Action setUp = null)
+        {
+            Session game = new Session();
+            game.Options.Store = store;
+            return game.Start(setUp);
+        }
+
         public Session Start(Action beforeFirstScene = null)
         {
             Player.Start(Options, m_output, beforeFirstScene);

@@ -28,9 +28,6 @@ namespace UnityEngine
         public bool playAutomatically = true;
         List<AnimationState> m_states = new List<AnimationState>();
 
-        /// <summary>The clip and time last posed by Sample.</summary>
-        public string sampledPose;
-
         public void AddClip(AnimationClip clip, string newName)
         {
             m_states.Add(new AnimationState { clip = clip, name = newName });
@@ -71,12 +68,8 @@ namespace UnityEngine
             state.time = 0f;
         }
 
-        public void Sample()
-        {
-            AnimationState state = m_states.FirstOrDefault(s => s.enabled);
-            if (state != null)
-                sampledPose = string.Format("{0}@{1:0.##}", state.name, state.time);
-        }
+        /// <summary>Poses the model at the playing states' times; nothing is drawn here, so nothing changes.</summary>
+        public void Sample() { }
 
         internal void Advance(float deltaTime)
         {

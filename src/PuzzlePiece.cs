@@ -83,11 +83,10 @@ public class PuzzlePiece : MonoBehaviour
 		m_ignoreCollider = true;
 		GameControl.s_instance.m_audioWrapper.PlayOneShot( GameControl.s_instance.m_audioSource, GameControl.s_instance.m_pieceMissedClip );
 		// Progress comes from how far the scale has shrunk, so position and scale arrive together;
-		// if the piece already sits at its resting scale, InverseLerp gives 0 and the loop relies
-		// on MoveTowards making no progress, which never reaches 1.
+		// a piece already at its resting scale has no shrink to follow, so it glides back over half a second.
 		while (!GameControl.FloatsEqual( lerpValue, 1f )) {
 			float newScale = Mathf.MoveTowards( m_sprite.scale.x, m_originalScale, (2f * Time.deltaTime) );
-			lerpValue = Mathf.InverseLerp( fromScale, m_originalScale, newScale );
+			lerpValue = GameControl.FloatsEqual( fromScale, m_originalScale ) ? Mathf.MoveTowards( lerpValue, 1f, (2f * Time.deltaTime) ) : Mathf.InverseLerp( fromScale, m_originalScale, newScale );
 			m_sprite.scale = new Vector3( newScale, newScale, 1 );
 			m_dropShadow.scale = m_sprite.scale;
 			m_transform.position = Vector3.Lerp( fromPosition, targetPosition, lerpValue );

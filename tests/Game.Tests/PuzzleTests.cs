@@ -59,6 +59,15 @@ namespace Game.Tests
                 Assert.Contains(string.Format("CowPiece2 at ({0}, {1}) drawn, scale 0.5", start.x, start.y), back);
                 Assert.Equal(GameControl.s_inactivePieceDepth, Session.Find<Transform>("CowPiece2").position.z);
             }
+            using (Session game = Level1())
+            {
+                // A piece that rests at full size.
+                Session.Find<tk2dSprite>("CowPiece3").scale = Vector3.one;
+                Vector2 start = Session.Pos(game.Look(), "CowPiece3");
+                game.Drag("CowPiece3", 300, 200);
+                Assert.Contains(string.Format("CowPiece3 at ({0}, {1}) drawn, scale 1", start.x, start.y), game.Do("wait 1", "look"));
+                Assert.Contains("Sound: Bloop", game.Do(string.Format("down {0} {1}", start.x, start.y)));
+            }
         }
 
         [Fact]

@@ -122,8 +122,13 @@ public class AndroidSoundPool : MonoBehaviour
         
         //Now we have trouble checking if the sound stops, so we approximate by waiting the duration of the sound
         int currentPlayCount = IncrementPlayCount(audioSource);
+        // A looping stream plays until Stop, so its source keeps the stream id.
+        if (audioSource.loop)
+        {
+            yield break;
+        }
         // Waits the clip length scaled by timeScale, e.g. a 2s clip at timeScale 1 frees the
-        // source after 2s; looping clips are also cleared after one length.
+        // source after 2s.
         yield return new WaitForSeconds(audioSource.clip.length * Time.timeScale);
         if (currentPlayCount == GetPlayCount(audioSource) && m_sourceToStreamId.ContainsKey(audioSource))
         {

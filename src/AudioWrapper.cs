@@ -76,7 +76,7 @@ public class AudioWrapper : MonoBehaviour
     
     public virtual bool IsPlaying(AudioSource audioSource)
     {
-        // On the SoundPool path, playing means a tracked stream, estimated from clip length.
+        // On the SoundPool path, playing means a tracked stream, estimated from clip length unless it loops.
         return m_useSoundPool ? m_soundPool.IsPlaying(audioSource) : audioSource.isPlaying;
     }
 }

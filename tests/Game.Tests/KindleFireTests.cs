@@ -64,6 +64,12 @@ namespace Game.Tests
                 wrapper.Stop(call);
                 Assert.Contains("SoundPool stops stream", game.Do("wait 0.01"));
                 Assert.False(wrapper.IsPlaying(call));
+                call.loop = true;
+                wrapper.Play(call);
+                game.Do("wait 2");
+                Assert.True(wrapper.IsPlaying(call));
+                wrapper.Stop(call);
+                Assert.Contains("SoundPool stops stream", game.Do("wait 0.01"));
             }
         }
 

@@ -29,6 +29,7 @@ public class AndroidMediaPlayer : MonoBehaviour
         
         m_mediaPlayer = new AndroidJavaObject("android.media.MediaPlayer");
         m_mediaPlayer.Call("setDataSource", new object[]{fileDescriptor, assetAFD.Call<long>("getStartOffset"), assetAFD.Call<long>("getLength")});
+        assetAFD.Call("close");
         // prepare blocks until the player is ready, so Play can start it straight away.
         m_mediaPlayer.Call("prepare");
         m_mediaPlayer.Call("setLooping", loop);

@@ -55,6 +55,7 @@ public class AndroidSoundPool : MonoBehaviour
             // Sounds are keyed by file name without extension, which must match the AudioClip
             // name; a duplicate name throws here.
             m_soundIndices.Add(Path.GetFileNameWithoutExtension(filePath), m_soundPool.Call<int>("load", new object[]{assetAFD, 1}));
+            assetAFD.Call("close");
         }
     }
     

@@ -55,6 +55,7 @@ namespace AndroidDevice
         public FileDescriptor getFileDescriptor() { return m_descriptor; }
         public long getStartOffset() { return 0; }
         public long getLength() { return (long)(Device.assets[m_descriptor.m_asset] * 16000); }
+        public void close() { }
     }
 
     public class SoundPool

@@ -11,6 +11,7 @@ public class AdManager : MonoBehaviour
     [NonSerialized]
     private static string IPAD_PUBLISHER_ID = "YOUR_IPAD_PUBLISHER_ID";
     public Transform m_androidAdManagerPrefab;
+    private Transform m_androidAdManager; // = null
     private bool m_userPurchasedUpgrade; // = false
     private bool m_adsShowing; // = false
     [NonSerialized]
@@ -90,14 +91,17 @@ public class AdManager : MonoBehaviour
     }
     
     /// <summary>
-    /// Each call creates another copy of the prefab as a child of this object.
+    /// The first call creates the one copy of the prefab, as a child of this object.
     /// </summary>
     public virtual void ShowAds()
     {
         m_adsShowing = true;
         var metrics = (DisplayMetrics) this.GetComponent(typeof(DisplayMetrics));
-        var androidAdManager = (Transform) Instantiate(m_androidAdManagerPrefab, Vector3.zero, Quaternion.identity);
-        androidAdManager.parent = this.transform;
+        if (m_androidAdManager == null)
+        {
+            m_androidAdManager = (Transform) Instantiate(m_androidAdManagerPrefab, Vector3.zero, Quaternion.identity);
+            m_androidAdManager.parent = this.transform;
+        }
         AdMobAndroid.init(ANDROID_PUBLISHER_ID);
         var adSize = AdMobAndroidAd.phone_320x50;
         // Tablets with a width of 600 get 468x60 and with 800 get 728x90; phones, or screens under

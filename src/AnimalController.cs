@@ -52,7 +52,7 @@ public class AnimalController : MonoBehaviour
         m_transform = transform;
         // Awake and Start assume this object also carries a SplinePathFollower and a
         // CharacterController, and the main camera carries a CameraController.
-        m_splinePathFollower = GetComponent<SplinePathFollower>() as SplinePathFollower;
+        m_splinePathFollower = GetComponent<SplinePathFollower>();
         m_cameraController = Camera.main.GetComponent<CameraController>();
         m_sequencePlaying = false;
         m_pathFinished = false;
@@ -63,26 +63,26 @@ public class AnimalController : MonoBehaviour
         // the one-shots never cut each other off.
         GameObject backgroundMusic = new GameObject("BackgroundMusic");
         backgroundMusic.transform.parent = m_transform;
-        m_backgroundMusicSource = backgroundMusic.AddComponent<AudioSource>() as AudioSource;
+        m_backgroundMusicSource = backgroundMusic.AddComponent<AudioSource>();
         m_backgroundMusicSource.clip = m_backgroundMusic;
         m_backgroundMusicSource.playOnAwake = false;
-        m_backgroundAudioWrapper = gameObject.AddComponent<BackgroundAudioWrapper>() as BackgroundAudioWrapper;
+        m_backgroundAudioWrapper = gameObject.AddComponent<BackgroundAudioWrapper>();
         // The wrapper is set up here, so music actions must not run before Awake.
         m_backgroundAudioWrapper.Initialize(m_backgroundMusicSource, m_kindleFireBackgroundName);
         
         GameObject animalPressedAudio = new GameObject("AnimalPressedAudio");
         animalPressedAudio.transform.parent = m_transform;
-        m_animalPressedSource = animalPressedAudio.AddComponent<AudioSource>() as AudioSource;
+        m_animalPressedSource = animalPressedAudio.AddComponent<AudioSource>();
         m_animalPressedSource.clip = m_animalSound;
         m_animalPressedSource.playOnAwake = false;
         m_animalPressedSource.loop = false;
         
         GameObject oneShotAudio = new GameObject("OneShotAudio");
         oneShotAudio.transform.parent = m_transform;
-        m_oneShotSource = oneShotAudio.AddComponent<AudioSource>() as AudioSource;
+        m_oneShotSource = oneShotAudio.AddComponent<AudioSource>();
         m_oneShotSource.playOnAwake = false;
         m_oneShotSource.loop = false;
-        m_audioWrapper = gameObject.AddComponent<AudioWrapper>() as AudioWrapper;
+        m_audioWrapper = gameObject.AddComponent<AudioWrapper>();
         // m_kindleFireClipNames are only loaded when the sound pool path is taken; clips played
         // there are matched by their clip name without extension.
         m_audioWrapper.Initialize(m_kindleFireClipNames);

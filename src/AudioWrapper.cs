@@ -25,7 +25,7 @@ public class AudioWrapper : MonoBehaviour
     
     public virtual void InitializeSoundPool(string[] filePaths)
     {
-        m_soundPool = gameObject.AddComponent<AndroidSoundPool>() as AndroidSoundPool;
+        m_soundPool = gameObject.AddComponent<AndroidSoundPool>();
         m_soundPool.Initialize(filePaths);
     }
     

@@ -37,7 +37,7 @@ public class BackgroundAudioWrapper : MonoBehaviour
     
     public virtual void InitializeMediaPlayer(string filePath, bool loop)
     {
-        m_mediaPlayer = gameObject.AddComponent<AndroidMediaPlayer>() as AndroidMediaPlayer;
+        m_mediaPlayer = gameObject.AddComponent<AndroidMediaPlayer>();
         // The media player starts at volume 2.0 with the AudioSource's loop flag.
         m_mediaPlayer.Initialize(filePath, 2.0f, loop);
     }

@@ -137,7 +137,7 @@ public class GameControl : MonoBehaviour
 		}
 		
 		//Hacking collider bounds, pretending they have padding
-		float internalSpacing = ( 2f * m_puzzleCamera.orthographicSize - totalPieceHeight ) / ( (float)m_puzzlePieces.Length + 1f );
+		float internalSpacing = ( 2f * m_puzzleCamera.orthographicSize - totalPieceHeight ) / ( m_puzzlePieces.Length + 1f );
 		
 		float currentVertOffset = puzzleCameraTop.y - internalSpacing;
 		

@@ -16,7 +16,7 @@ public class PositionGUIByWorldPoint : MonoBehaviour
     public PositionGUIByWorldPoint()
     {
         m_offsetAnchor = OffsetAnchor.TopRight;
-        m_offset = new Vector2((float) 0, (float) 0);
+        m_offset = new Vector2(0, 0);
     }
     
     public new virtual void Awake()
@@ -40,19 +40,19 @@ public class PositionGUIByWorldPoint : MonoBehaviour
         switch (m_offsetAnchor) {
         case OffsetAnchor.TopLeft:
             // Viewport (0,1) is the top-left; m_camera must be assigned.
-            position = m_camera.ViewportToWorldPoint(new Vector3((float) 0, (float) 1, (float) 0));
+            position = m_camera.ViewportToWorldPoint(new Vector3(0, 1, 0));
             break;
         case OffsetAnchor.TopRight:
-            position = m_camera.ViewportToWorldPoint(new Vector3((float) 1, (float) 1, (float) 0));
+            position = m_camera.ViewportToWorldPoint(new Vector3(1, 1, 0));
             break;
         case OffsetAnchor.Center:
-            position = m_camera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, (float) 0));
+            position = m_camera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, 0));
             break;
         case OffsetAnchor.BottomLeft:
-            position = m_camera.ViewportToWorldPoint(new Vector3((float) 0, (float) 0, (float) 0));
+            position = m_camera.ViewportToWorldPoint(new Vector3(0, 0, 0));
             break;
         case OffsetAnchor.BottomRight:
-            position = m_camera.ViewportToWorldPoint(new Vector3((float) 1, (float) 0, (float) 0));
+            position = m_camera.ViewportToWorldPoint(new Vector3(1, 0, 0));
             break;
         default:
             Debug.LogError("Unhandled offset entry!");

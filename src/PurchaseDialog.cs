@@ -53,7 +53,7 @@ Restore your access!";
     public virtual void PurchaseButtonClicked()
     {
         SetIsDisplayed(false);
-        var purchaseMgr = (GameObject) GameObject.FindWithTag("PuzzlePurchaseManager");
+        var purchaseMgr = GameObject.FindWithTag("PuzzlePurchaseManager");
         // With no object carrying that tag, the click only closes the dialog.
         if (null != purchaseMgr)
         {
@@ -66,7 +66,7 @@ Restore your access!";
     public virtual void RestoreButtonClicked()
     {
         SetIsDisplayed(false);
-        var purchaseMgr = (GameObject) GameObject.FindWithTag("PuzzlePurchaseManager");
+        var purchaseMgr = GameObject.FindWithTag("PuzzlePurchaseManager");
         if (null != purchaseMgr)
         {
             var mgr = (PuzzlePurchaseManager) purchaseMgr.GetComponent(typeof(PuzzlePurchaseManager));

@@ -23,7 +23,7 @@ public class RotationFixer : MonoBehaviour
         Screen.autorotateToLandscapeRight = m_landscapeRight;
         Screen.autorotateToPortrait = m_portrait;
         Screen.autorotateToPortraitUpsideDown = m_portraitUpsideDown;
-        yield return new WaitForSeconds((float) 1);
+        yield return new WaitForSeconds(1);
         // Switches to AutoRotation after a one-second wait.
         Screen.orientation = ScreenOrientation.AutoRotation;
     }

@@ -96,7 +96,6 @@ public class AdManager : MonoBehaviour
     public virtual void ShowAds()
     {
         m_adsShowing = true;
-        var metrics = (DisplayMetrics) this.GetComponent(typeof(DisplayMetrics));
         if (m_androidAdManager == null)
         {
             m_androidAdManager = (Transform) Instantiate(m_androidAdManagerPrefab, Vector3.zero, Quaternion.identity);

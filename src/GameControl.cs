@@ -119,7 +119,6 @@ public class GameControl : MonoBehaviour
 		Rect camRect = Camera.main.rect;
 		camRect.xMin = heightScale;
 		Camera.main.rect = camRect;
-		DisplayMetrics dMetrics = (DisplayMetrics)this.GetComponent ( typeof ( DisplayMetrics ) );
 		m_sliderBackArrowTolerance /= DisplayMetrics.DpiScale;
 		m_pixelSlotTolerance /= DisplayMetrics.DpiScale;
 		//Add to puzzle pieces to reset to original spots, becaues the puzzle pieces are defaulted to the unity 3d version of 0,0,0

@@ -96,12 +96,11 @@ public class PuzzlePiece : MonoBehaviour
 			yield return null;
 		}
 		m_ignoreCollider = false;
-		Vector3 vector = m_transform.position;
-		float depth = GameControl.s_inactivePieceDepth;
+		Vector3 restingPosition = m_transform.position;
 		// The piece travels at active depth and drops to inactive depth only when it has come to
 		// rest.
-		vector.z = depth;
-		m_transform.position = vector;
+		restingPosition.z = GameControl.s_inactivePieceDepth;
+		m_transform.position = restingPosition;
 	}
 	
 	public virtual IEnumerator ReleasedInsideSlot()

@@ -7,9 +7,8 @@ public class WaterMovement : MonoBehaviour
 	public virtual void Update()
 	{
 		// PingPong
-		float time = Time.time;
 		// Offset swings between 0 and 0.05, taking ten seconds per full cycle.
-		float textureOffset = Mathf.PingPong(time * 0.2f, 1) * 0.05f;
+		float textureOffset = Mathf.PingPong(Time.time * 0.2f, 1) * 0.05f;
 		m_waterSurface.material.mainTextureOffset = new Vector2(textureOffset, textureOffset);
 	}	
 }

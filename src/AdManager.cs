@@ -21,7 +21,7 @@ public class AdManager : MonoBehaviour
     /// <summary>
     /// Only the first instance lives on across scenes; any later copy destroys its own GameObject.
     /// </summary>
-    public new virtual void Awake()
+    public virtual void Awake()
     {
         if (s_firstInstanceCreated)
         {

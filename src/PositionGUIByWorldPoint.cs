@@ -19,7 +19,7 @@ public class PositionGUIByWorldPoint : MonoBehaviour
         m_offset = new Vector2(0, 0);
     }
     
-    public new virtual void Awake()
+    public virtual void Awake()
     {
         // Cleared here so the placement runs again when this component wakes up again.
         m_started = false;
@@ -68,7 +68,7 @@ public class PositionGUIByWorldPoint : MonoBehaviour
         this.transform.position = transformPosition;
     }
     
-    public new virtual void Start()
+    public virtual void Start()
     {
         ForceStart();
     }

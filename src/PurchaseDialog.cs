@@ -12,7 +12,7 @@ public class PurchaseDialog : MonoBehaviour
     private PositionGUIByWorldPoint m_screenPlacement;
     private bool m_awake; // = false
     
-    public new virtual void Awake()
+    public virtual void Awake()
     {
         // Also called by SetIsDisplayed, which can run before Unity has woken this object.
         m_awake = true;

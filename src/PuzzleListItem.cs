@@ -63,7 +63,7 @@ public class PuzzleListItem : MonoBehaviour
 		else ShowPurchaseDialog();
 	}
 	
-	public new virtual void OnTap(){
+	public virtual void OnTap(){
 		if( s_buttonAnimationPlaying ) return;
 		
 		StartCoroutine(PlayButtonAnimation());

@@ -10,7 +10,7 @@ public class PuzzleListUpdater : MonoBehaviour
 		SetPuzzleAvailability(DataStorage.AreAllPuzzlesUnlocked());
 	}
 	
-	public new virtual void OnApplicationFocus(bool focus)
+	public virtual void OnApplicationFocus(bool focus)
 	{
 		if( focus )
 		{

@@ -113,11 +113,11 @@ public class GameControl : MonoBehaviour
 		//Calculating because I couldn't get GUIDims to return good results when I queried it.
 		float puzzleSideSize = 2f * s_halfPuzzleSideWidth / m_pixelScale; //In pixels! 
 		//Camera offsets to make size of puzzle side the unit we use for pixel placement.
-		float heightScale = puzzleSideSize / Screen.width;
+		float puzzleSideWidthFraction = puzzleSideSize / Screen.width;
 		// Narrows the main camera from the left so the puzzle side strip occupies the first
-		// heightScale fraction of the screen width.
+		// puzzleSideWidthFraction of the screen width.
 		Rect camRect = Camera.main.rect;
-		camRect.xMin = heightScale;
+		camRect.xMin = puzzleSideWidthFraction;
 		Camera.main.rect = camRect;
 		m_sliderBackArrowTolerance /= DisplayMetrics.DpiScale;
 		m_pixelSlotTolerance /= DisplayMetrics.DpiScale;
@@ -146,21 +146,21 @@ public class GameControl : MonoBehaviour
 		{
 			//Random randomIndex is exclusive
 			int randomIndex = Random.Range ( 0, inactivePieces.length );
-			int n = (int)inactivePieces[ randomIndex ];
+			int pieceIndex = (int)inactivePieces[ randomIndex ];
 			inactivePieces.RemoveAt ( randomIndex );
-			Transform pieceTransform = m_puzzlePieces[ n ].transform;
+			Transform pieceTransform = m_puzzlePieces[ pieceIndex ].transform;
 			pieceTransform.position = new Vector3 ( pieceTransform.position.x, 
 													currentVertOffset, 
 													pieceTransform.position.z );
-			currentVertOffset -= originalBounds[ n ].size.y + internalSpacing;
-			pieceTransform.position = new Vector3 ( puzzleCameraTop.x + s_halfPuzzleSideWidth - originalBounds[ n ].extents.x, //Push pieces offscreen, slide out from right
+			currentVertOffset -= originalBounds[ pieceIndex ].size.y + internalSpacing;
+			pieceTransform.position = new Vector3 ( puzzleCameraTop.x + s_halfPuzzleSideWidth - originalBounds[ pieceIndex ].extents.x, //Push pieces offscreen, slide out from right
 													pieceTransform.position.y, 
 													pieceTransform.position.z );
 			// Released pieces return here, so this must be set after both position changes.
-			m_puzzlePieces[ n ].m_originalPosition = pieceTransform.position;
-			m_puzzlePieces[ n ].m_puzzleSlot.position = new Vector3 ( m_puzzlePieces[ n ].m_puzzleSlot.position.x + worldToPuzzleSide, 
-																		m_puzzlePieces[ n ].m_puzzleSlot.position.y, 
-																		m_puzzlePieces[ n ].m_puzzleSlot.position.z );
+			m_puzzlePieces[ pieceIndex ].m_originalPosition = pieceTransform.position;
+			m_puzzlePieces[ pieceIndex ].m_puzzleSlot.position = new Vector3 ( m_puzzlePieces[ pieceIndex ].m_puzzleSlot.position.x + worldToPuzzleSide, 
+																				m_puzzlePieces[ pieceIndex ].m_puzzleSlot.position.y, 
+																				m_puzzlePieces[ pieceIndex ].m_puzzleSlot.position.z );
 		}
 		m_puzzleBackground.transform.position = new Vector3 ( m_puzzleBackground.transform.position.x + worldToPuzzleSide, 
 																m_puzzleBackground.transform.position.y, 

@@ -75,7 +75,7 @@ public class AdManager : MonoBehaviour
     /// </summary>
     public virtual void OnApplicationFocus(bool focus)
     {
-        if (((focus == true) && (m_adsShowing)) && (m_userPurchasedUpgrade))
+        if (focus && m_adsShowing && m_userPurchasedUpgrade)
         {
             DestroyAds();
         }
@@ -105,7 +105,7 @@ public class AdManager : MonoBehaviour
         var adSize = AdMobAndroidAd.phone_320x50;
         // Tablets with a width of 600 get 468x60 and with 800 get 728x90; phones, or screens under
         // 468, get 320x50.
-        if (((DisplayMetrics.IsTablet) && (Screen.width >= 468)))
+        if (DisplayMetrics.IsTablet && Screen.width >= 468)
         {
             adSize = Screen.width < 728 ? AdMobAndroidAd.tablet_468x60 : AdMobAndroidAd.tablet_728x90;
         }

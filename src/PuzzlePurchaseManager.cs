@@ -34,10 +34,6 @@ public class PuzzlePurchaseManager : PurchaseManager
 	[NonSerialized]
 	public static string REVIEW_REQUEST_IOS_ITUNES_URL = "https://itunes.apple.com/us/app/animated-toddler-puzzles/id000000000?mt=8";
 	
-	public PuzzlePurchaseManager()
-	{
-	}
-	
 	public override void Awake()
 	{
 		base.Awake();
